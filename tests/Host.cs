@@ -18,13 +18,14 @@ namespace FoglessFoothold.Tests;
 public abstract class Host : IDisposable
 {
     private readonly string home = Directory.GetCurrentDirectory();
+    private readonly string dir = Directory.CreateTempSubdirectory().FullName;
     private readonly TextWriter console = Console.Out;
     protected readonly StringWriter Log = new();
     protected Plugin Plugin;
 
     protected Host()
     {
-        Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
+        Directory.SetCurrentDirectory(dir);
         Console.SetOut(Log);
         GameMain.gameTick = 0;
         GameMain.galaxy = new GalaxyData
@@ -70,5 +71,6 @@ public abstract class Host : IDisposable
         Tables.Clear();
         Console.SetOut(console);
         Directory.SetCurrentDirectory(home);
+        Directory.Delete(dir, true);
     }
 }

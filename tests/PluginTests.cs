@@ -41,6 +41,7 @@ public class PluginTests : Host
     [InlineData("StartingSystem", 0, 0, 100, true)]
     [InlineData("StartingSystem", 0, 0, 201, true)]
     [InlineData("StartingPlanet", 0, 5, 102, true)]
+    [InlineData("StartingPlanet", 0, 0, 0, false)]
     public void LandingSearchIsCancelledOnTheCoveredAreaBeforeTheCutoff(string area, long tick, int marker, int astro, bool found)
     {
         Start("[General]\nArea = " + area + "\n");
