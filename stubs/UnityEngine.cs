@@ -160,13 +160,11 @@ namespace UnityEngine
 
     public enum HideFlags
     {
-        None = 0,
         HideAndDontSave = 61,
     }
 
     public enum FontStyle
     {
-        Normal,
         Bold,
         Italic,
     }
