@@ -44,14 +44,16 @@ public abstract class Host : IDisposable
         (Dictionary<Localizer.Lang, Dictionary<string, string>>)typeof(Localizer)
             .GetField("tables", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
-    protected static string Cfg => File.ReadAllText("BepInEx/config/" + Plugin.Guid + ".cfg");
+    private const string CfgPath = "BepInEx/config/" + Plugin.Guid + ".cfg";
+
+    protected static string Cfg => File.ReadAllText(CfgPath);
 
     protected void Start(string cfg = null)
     {
         if (cfg != null)
         {
             Directory.CreateDirectory("BepInEx/config");
-            File.WriteAllText("BepInEx/config/" + Plugin.Guid + ".cfg", cfg);
+            File.WriteAllText(CfgPath, cfg);
         }
 
         Plugin = new Plugin();
