@@ -36,7 +36,7 @@ internal static class Banner
         Ensure();
         // ProtectMinutes is in game minutes, so dividing by 60 gives hours for the text; the
         // default 120 gives 2, shown as "2" by the 0.# format.
-        float minutes = Plugin.ProtectMinutes.Value / 60f;
+        float hours = Plugin.ProtectMinutes.Value / 60f;
         string heading = Localizer.Translate("Fogless Foothold is on", "Fogless Foothold 已启用");
         bool system = Plugin.Area.Value == ProtectArea.StartingSystem;
         List<string> lines = new List<string>();
@@ -44,11 +44,11 @@ internal static class Banner
         {
             lines.Add(Localizer.Translate("No Dark Fog bases on your starting planet when the game starts.",
                 "开局时，起始星球上不会有黑雾基地。"));
-            if (minutes > 0f)
+            if (hours > 0f)
             {
                 lines.Add(Localizer.Translate(
-                    $"For the first {minutes:0.#} hours of game time, Dark Fog relays won't land on your starting planet unless a Holo Beacon summons them.",
-                    $"游戏时间的前 {minutes:0.#} 小时内，黑雾中继站不会降落在起始星球上，除非被全息信标召唤。"));
+                    $"For the first {hours:0.#} hours of game time, Dark Fog relays won't land on your starting planet unless a Holo Beacon summons them.",
+                    $"游戏时间的前 {hours:0.#} 小时内，黑雾中继站不会降落在起始星球上，除非被全息信标召唤。"));
             }
 
             lines.Add(Localizer.Translate("Other planets and space attacks are unchanged.", "其他星球和太空袭击不受影响。"));
@@ -58,11 +58,11 @@ internal static class Banner
             lines.Add(Localizer.Translate(
                 "No Dark Fog bases on any planet in your starting system when the game starts. The space hives stay.",
                 "开局时，起始星系内的所有星球上都不会有黑雾基地。太空巢穴保留。"));
-            if (minutes > 0f)
+            if (hours > 0f)
             {
                 lines.Add(Localizer.Translate(
-                    $"For the first {minutes:0.#} hours of game time, Dark Fog relays won't land on any planet in your starting system unless a Holo Beacon summons them.",
-                    $"游戏时间的前 {minutes:0.#} 小时内，黑雾中继站不会降落在起始星系内的任何星球上，除非被全息信标召唤。"));
+                    $"For the first {hours:0.#} hours of game time, Dark Fog relays won't land on any planet in your starting system unless a Holo Beacon summons them.",
+                    $"游戏时间的前 {hours:0.#} 小时内，黑雾中继站不会降落在起始星系内的任何星球上，除非被全息信标召唤。"));
             }
 
             lines.Add(Localizer.Translate("Other star systems and space attacks are unchanged.", "其他星系和太空袭击不受影响。"));
