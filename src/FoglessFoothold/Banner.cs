@@ -110,14 +110,13 @@ internal static class Banner
         y += titleH;
         // The two buttons split the inner width evenly, with one gap between them.
         float half = (inner - gap) / 2f;
-        GUIStyle active = button;
         // Each toggle shows the stored choice, and Toggle returns a different value only when that
         // toggle is clicked. Clicking the button that is already selected changes nothing, so
         // exactly one area stays chosen.
-        bool planet = GUI.Toggle(new Rect(rect.x + pad, y, half, rowH), !system, Localizer.Translate("Starting planet", "起始星球"), active);
+        bool planet = GUI.Toggle(new Rect(rect.x + pad, y, half, rowH), !system, Localizer.Translate("Starting planet", "起始星球"), button);
         // This switches to the system only when the system button is clicked while the planet was
         // selected.
-        if (GUI.Toggle(new Rect(rect.x + pad + half + gap, y, half, rowH), system, Localizer.Translate("Whole starting system", "整个起始星系"), active) && !system)
+        if (GUI.Toggle(new Rect(rect.x + pad + half + gap, y, half, rowH), system, Localizer.Translate("Whole starting system", "整个起始星系"), button) && !system)
         {
             Plugin.Area.Value = ProtectArea.StartingSystem;
         }

@@ -209,7 +209,7 @@ internal static class Localizer
         }
 
         // A 14 pt label gives 11, while a 10 pt label or a fontSize of 0 gives the floor of 9.
-        int size = Mathf.Max(9, UnityEngine.GUI.skin.label.fontSize - 3);
+        int size = Mathf.Max(9, GUI.skin.label.fontSize - 3);
         // noteFor records the size the cached style was built for, and a change rebuilds the
         // style.
         if (noteStyle == null || noteFor != size)
