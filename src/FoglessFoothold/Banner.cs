@@ -120,9 +120,9 @@ internal static class Banner
         {
             Plugin.Area.Value = ProtectArea.StartingSystem;
         }
-        else if (planet & system)
+        else if (planet && system)
         {
-            // planet & system is true only when the planet button was clicked while the system was
+            // planet && system is true only when the planet button was clicked while the system was
             // selected.
             Plugin.Area.Value = ProtectArea.StartingPlanet;
         }
